@@ -1,4 +1,3 @@
-using LorleRio.Core.DTOs.Response;
 using LorleRio.Core.Entities.Response;
 using LorleRio.Core.Interfaces.IRepositories;
 using LorleRio.Core.Interfaces.IServices;

@@ -1,4 +1,3 @@
-using LorleRio.Core.DTOs.Response;
 using LorleRio.Core.Entities;
 using LorleRio.Core.Interfaces;
 using LorleRio.Core.Interfaces.IHelper;
