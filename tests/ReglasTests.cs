@@ -7,7 +7,9 @@ using System.Threading.Tasks;
 using LorleRio.Core.Entities.Response;
 using LorleRio.Core.Enum;
 using LorleRio.Core.Interfaces.IRepositories;
+using LorleRio.Data;
 using Microsoft.AspNetCore.Mvc.Testing;
+using MySql.Data.MySqlClient;
 using Xunit;
 
 namespace LorleRio.Tests;
@@ -110,6 +112,17 @@ public class ReglasTests : PruebaBaseDatos
         var inexistente = await Buscar(new Busqueda { Articulo = "NADA" });
         Assert.Equal(("2", "No existe el artículo"), (inexistente.Codigo, inexistente.Mensaje));
         Assert.Equal("9999", (await Buscar(new Busqueda { Articulo = "N1" })).Codigo);
+    }
+
+    [Fact]
+    public async Task TestConexion_abre_la_base_en_dos_contextos_a_la_vez()
+    {
+        // With no pooled connection left, each open waits on the server, so the two overlap.
+        MySqlConnection.ClearAllPools();
+        var contextos = new[] { new ConnectionDataBaseContext(), new ConnectionDataBaseContext() };
+        var pruebas = await Task.WhenAll(contextos.Select(contexto => contexto.TestConexion()));
+
+        Assert.Equal(new[] { "S", "S" }, pruebas);
     }
 
     [Fact]

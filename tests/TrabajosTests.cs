@@ -27,9 +27,12 @@ public class TrabajosTests : PruebaBaseDatos
         await Insertar("tblcatalmacenes", "01", 1);
         await Insertar("tblExiPorAlmacen", "01", "7501", 4);
 
+        var consola = new StringWriter();
+        Console.SetOut(consola);
         var respuesta = await Buscar(new Busqueda { Articulo = "7501", Almacen = "" });
 
         Assert.Equal("0", respuesta.Codigo);
+        Assert.DoesNotContain("Password=lorlerio", consola.ToString());
         Assert.Equal("Ferretera SA", respuesta.Empresa.Nombre);
         var articulo = Assert.Single(respuesta.Articulos);
         Assert.Equal("Martillo", articulo.Descripcion);

@@ -50,8 +50,7 @@ namespace LorleRio.Buisness.Services
             finally
             {
                 // Runs even when the search threw; catArt then keeps its previous contents (empty
-                // on first use), so the company is still loaded and the result falls to code 2
-                // unless an earlier call left rows.
+                // on first use), so the company is still loaded and code 1 with its message stays.
                 try
                 {
                     respuesta.Empresa = await _empresaRepository.ObtenerInformacionEmpresa();
@@ -62,7 +61,7 @@ namespace LorleRio.Buisness.Services
                         listaArticulos = await _precioService.ObtenerArticulosPorPrecios(catArt, dtArt, json.Almacen);
                         respuesta.TotalArticulosEncontrados = listaArticulos.Count;
                     }
-                    else
+                    else if (codigo != "1")
                     {
                         mensaje = "No existe el artículo";
                         codigo = "2";

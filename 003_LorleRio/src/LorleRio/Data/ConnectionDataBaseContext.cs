@@ -21,14 +21,13 @@ public class ConnectionDataBaseContext
     private string _tipoBD = "";
     
     /// <summary>
-    /// The three connections are static, so every instance shares them. Constructing a new context
-    /// overwrites their connection strings for all instances.
+    /// Each instance has its own three connections, so two requests never open or close each other's.
     /// </summary>
-    private static DbConnection _conexionMySQL = new OdbcConnection();
+    private DbConnection _conexionMySQL = new OdbcConnection();
     
-    private static MySqlConnection _cxnMySQL = new MySqlConnection();
+    private MySqlConnection _cxnMySQL = new MySqlConnection();
     
-    private static SqlConnection _conexionMSSQL = new SqlConnection();
+    private SqlConnection _conexionMSSQL = new SqlConnection();
 
     public  string ConnectBD
     {
@@ -42,10 +41,13 @@ public class ConnectionDataBaseContext
         get=>_tipoBD;
     }
     internal string mensaje;
+
+    // MySQL without a DSN goes through MySql.Data; a DSN through ODBC and MSSQL through SqlClient.
+    private bool UsaClienteMySQL => _tipoBD == "MySQL" && !_connectBD.StartsWith("DSN", StringComparison.OrdinalIgnoreCase);
     
     /// <summary>
     /// Reads "DataBaseType" and the matching connection string from app settings. Any other type
-    /// value leaves _connectBD empty, and the later Substring(0, 4) checks then throw.
+    /// value leaves _connectBD empty and sets no connection.
     /// </summary>
     public ConnectionDataBaseContext() {
 
@@ -59,7 +61,7 @@ public class ConnectionDataBaseContext
             case "MySQL":
                 _tipoBD = tipoDB;
                 var dato = System.Configuration.ConfigurationSettings.AppSettings["connStringMySQL"].ToString();
-                Console.WriteLine(dato);
+                Console.WriteLine(Regex.Replace(dato, @"(?i)(password|pwd)\s*=[^;]*", "$1=****"));
                 // A string starting with "DSN" (any case) goes to the ODBC connection; anything
                 // else goes to MySql.Data. Substring(0, 3) throws if the setting is shorter than
                 // three characters.
@@ -71,6 +73,7 @@ public class ConnectionDataBaseContext
                 else
                 {
                     _cxnMySQL.ConnectionString = dato;
+                    _conexionMySQL = new MySqlConnection(dato);
                     _connectBD = dato;
                 }
                        
@@ -169,10 +172,7 @@ public class ConnectionDataBaseContext
         var respuesta = false;
         if (cadena.Length > 0)
         {
-            // A connection string starting with "Data" (for example "Data Source=...") routes to
-            // the MySql.Data path. The string must be at least four characters long, or Substring
-            // throws.
-            if (_connectBD.Substring(0, 4) == "Data")
+            if (UsaClienteMySQL)
             {
                 respuesta = await GuardaAsync(cadena);
             }
@@ -222,7 +222,7 @@ public class ConnectionDataBaseContext
             parametros = new Dictionary<string, object>();
         }
 
-        if (_connectBD.Substring(0, 4) == "Data")
+        if (UsaClienteMySQL)
         {
             TablaDeDatos = await DatosDataTableMysqlAsync(sentencia , parametros);
         }
@@ -347,7 +347,7 @@ public class ConnectionDataBaseContext
     public async Task<string> StringValorAsync(string sentencia, Dictionary<string, object> parametros = null)
     {
         var seleccion = string.Empty;
-        if (_connectBD.Substring(0, 4) == "Data")
+        if (UsaClienteMySQL)
         {
             seleccion = await StringMySqlAsync(sentencia, parametros);
         }
@@ -526,9 +526,9 @@ public class ConnectionDataBaseContext
         {
             using var conexion = new MySqlConnection(_cxnMySQL.ConnectionString);
             await conexion.OpenAsync();
-            var command = new MySqlCommand(sentencia, conexion);
+            using var command = new MySqlCommand(sentencia, conexion);
             command.CommandType = CommandType.Text;
-            command.ExecuteReader();
+            await command.ExecuteNonQueryAsync();
             await conexion.CloseAsync();
             // Clears this connection string's pool after each write, so the next call opens a new
             // physical connection.
@@ -537,6 +537,7 @@ public class ConnectionDataBaseContext
         }
         catch (Exception e)
         {
+            mensaje = e.Message + " --- " + e.InnerException + " --- " + sentencia;
             respuestas = false;
         }
 
