@@ -88,7 +88,7 @@ public class ConnectionDataBaseContext
     }
 
     /// <summary>
-    /// Replaces the shared ODBC connection with a new one built from the given string. It opens the
+    /// Replaces this context's ODBC connection with a new one built from the given string. It opens the
     /// connection only to read the database name, then closes it. A failure is silently swallowed.
     /// </summary>
     public async Task ConexionBDAsync(string conexion) {
@@ -134,7 +134,7 @@ public class ConnectionDataBaseContext
     }
     
     /// <summary>
-    /// Opens whichever shared connection matches "DataBaseType", then polls every 500 ms until it
+    /// Opens whichever of its connections matches "DataBaseType", then polls every 500 ms until it
     /// reports Open. An unknown type does nothing.
     /// </summary>
     private async Task AbreConexionAsync() {
@@ -149,7 +149,7 @@ public class ConnectionDataBaseContext
     }
     
     /// <summary>
-    /// Closes the matching shared connection and polls every 500 ms until it reports Closed. It
+    /// Closes the matching connection and polls every 500 ms until it reports Closed. It
     /// runs in finally blocks, so it must tolerate a connection that never opened.
     /// </summary>
     private async Task CerrarConexionAsync() {
