@@ -15,6 +15,6 @@ CREATE DATABASE bddemo;
 CREATE USER IF NOT EXISTS 'lorlerio'@'%' IDENTIFIED BY 'lorlerio';
 GRANT ALL PRIVILEGES ON bddemo.* TO 'lorlerio'@'%';
 SQL
-mariadb -u root bddemo < 003_LorleRio/src/LorleRio/Data/schema.sql
+mariadb -u root bddemo < LorleRio/src/LorleRio/Data/schema.sql
 
 dotnet test LorleRio.slnx
