@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Threading.Tasks;
 using LorleRio.Core.Entities.Response;
+using LorleRio.Core.Enum;
 using LorleRio.Core.Interfaces.IRepositories;
 
 namespace LorleRio.Data.Repositories;
@@ -127,7 +128,7 @@ public class ArticuloRepository:IArticuloRepository
     private async Task<DataTable> BuscarArticuloDirectoTabla(string barcode, Busqueda search)
     {
         // edit en la Busqueda por codigo de aritulo y por codigo extra
-        if (search.TipoBusqueda == 0)
+        if (search.TipoBusqueda == TiposBusqueda.Codigo)
         {
             var articulos = await BuscarPorCodigoArticulo(barcode, search.BusquedaExacta);
             if (articulos.Rows.Count > 0)
