@@ -37,7 +37,6 @@ namespace LorleRio.Buisness.Services
             List<Core.Entities.Articulo> listaArticulos = new List<Core.Entities.Articulo>();
             DevuelvePrecios precio = new DevuelvePrecios();
             Dictionary<string, object> parameters = new Dictionary<string, object>();
-            int contador = 0;
             string ssql = "";
             string COD_CLI = "";
 
@@ -88,8 +87,8 @@ namespace LorleRio.Buisness.Services
                     }
                     else
                     {
-                        oferta.PrecioOferta = Convert.ToDecimal(0);
-                        oferta.PrecioOfertaConImp = Convert.ToDecimal(0);
+                        oferta.PrecioOferta = 0;
+                        oferta.PrecioOfertaConImp = 0;
                         art.Precio = precio.PrecioSinImpuestos;
                         art.PrecioConImp = precio.PrecioConImpuestos;
                     }
@@ -167,8 +166,8 @@ namespace LorleRio.Buisness.Services
                         // explicitly.
                         oferta.IdOferta = "";
                         oferta.Descripcion = "";
-                        oferta.PrecioOferta = Convert.ToDecimal(0);
-                        oferta.PrecioOfertaConImp = Convert.ToDecimal(0);
+                        oferta.PrecioOferta = 0;
+                        oferta.PrecioOfertaConImp = 0;
                         art.Precio = precio.PrecioSinImpuestos;
                         art.PrecioConImp = precio.PrecioConImpuestos;
                     }
@@ -247,8 +246,6 @@ namespace LorleRio.Buisness.Services
                 }
 
                 listaArticulos.Add(art);
-
-                contador++;
             }
 
             return listaArticulos;

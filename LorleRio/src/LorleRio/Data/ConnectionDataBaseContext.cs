@@ -92,13 +92,11 @@ public class ConnectionDataBaseContext
     /// connection only to read the database name, then closes it. A failure is silently swallowed.
     /// </summary>
     public async Task ConexionBDAsync(string conexion) {
-        var cxnstr = conexion;
-
         _conexionMySQL = null;
         _conexionMySQL = DbProviderFactories.GetFactory("System.Data.Odbc").CreateConnection();
 
 
-        _conexionMySQL.ConnectionString = cxnstr;
+        _conexionMySQL.ConnectionString = conexion;
 
         try {
             // trata de conectar a la base de datos
@@ -466,7 +464,7 @@ public class ConnectionDataBaseContext
                     command.Parameters.AddWithValue(parametro.Key, parametro.Value);
                 }
             }
-            using var drTable = (MySqlDataReader) await command.ExecuteReaderAsync(); 
+            using var drTable = await command.ExecuteReaderAsync();
             tabla.Load(drTable);
         }
         catch (Exception e)
@@ -499,8 +497,7 @@ public class ConnectionDataBaseContext
                 }
             }
 
-            var resultado = await command.ExecuteReaderAsync();
-            using var drTable = (MySqlDataReader) resultado;
+            using var drTable = await command.ExecuteReaderAsync();
             while (await drTable.ReadAsync())
             {
                 seleccion = drTable.GetValue(0).ToString();

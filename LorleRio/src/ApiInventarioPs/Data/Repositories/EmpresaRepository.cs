@@ -32,7 +32,7 @@ namespace ApiInventarioPs.Data.Repositories
 
             // Only the first row is read. If no row matches, Rows[0] throws instead of returning
             // null, and a NULL column becomes an empty string through DBNull.ToString.
-            Empresa empresa = new Empresa
+            return new Empresa
             {
                 Nombre = dataTable.Rows[0]["NOM_EMP"].ToString(),
                 NomComercial = dataTable.Rows[0]["NOM_COM"].ToString(),
@@ -40,8 +40,6 @@ namespace ApiInventarioPs.Data.Repositories
                 CP = dataTable.Rows[0]["CP_EMP"].ToString(),
                 RFC = dataTable.Rows[0]["RFC1_EMP"].ToString(),
             };
-
-            return empresa;
         }
     }
 }

@@ -104,8 +104,7 @@ public class ArticuloRepository:IArticuloRepository
 
             sql = sql + ";";
             
-            var dt = await _connectionDataBaseAsync.DatatableBDAsync(sql, parametros);
-            return dt;
+            return await _connectionDataBaseAsync.DatatableBDAsync(sql, parametros);
             
     }
 
@@ -142,9 +141,8 @@ public class ArticuloRepository:IArticuloRepository
             {
                 return resultadosCodigoExtra;
             }
-            articulos = new DataTable();
             // Si no se encontró nada, retornar DataTable vacío
-            return articulos;
+            return new DataTable();
         }
 
         // Si no cumple con ninguna condición, realizar la búsqueda por descripción
@@ -214,7 +212,6 @@ public class ArticuloRepository:IArticuloRepository
 
             var parametros = new Dictionary<string, object>{{ "@barcode", $"%{barcode}%" }};
             query = query + ";";
-            var dt = await _connectionDataBaseAsync.DatatableBDAsync(query, parametros);
-            return dt;
+            return await _connectionDataBaseAsync.DatatableBDAsync(query, parametros);
     }
 }
