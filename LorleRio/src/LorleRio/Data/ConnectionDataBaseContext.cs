@@ -361,7 +361,7 @@ public class ConnectionDataBaseContext
                 var proveedor = System.Configuration.ConfigurationSettings.AppSettings["DataBaseType"].ToString();
                 // This is true only for the MySQL-over-ODBC case, which needs the positional "?"
                 // rewrite described in DatatableBDAsync.
-                var cadena = proveedor == "MySQL" && !_connectBD.StartsWith("Data", StringComparison.OrdinalIgnoreCase);
+                var usaOdbc = proveedor == "MySQL" && !_connectBD.StartsWith("Data", StringComparison.OrdinalIgnoreCase);
                 
                 // crea el comando con los datos de la conexion
                 DbCommand busqueda = proveedor switch
@@ -373,7 +373,7 @@ public class ConnectionDataBaseContext
 
                 using (busqueda)
                 {
-                    if (cadena)
+                    if (usaOdbc)
                     {
                         List<object> valoresOrdenados = new List<object>();
                         
